@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class GameVariables
 {
     public static int field_width = 10;
