@@ -82,12 +82,13 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => Engine.ml_Keys.Contains(key);
     }
 
-    // Kept in a small text file in the working folder, a line a key.
+    // Read once from a small text file in the working folder, a line a key, and written on each set.
     public static class PlayerPrefs
     {
         const string mPath = "PlayerPrefs.txt";
+        static Dictionary<string, int> ml_Prefs;
 
-        static Dictionary<string, int> f_Load() => File.Exists(mPath) ? File.ReadAllLines(mPath).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new Dictionary<string, int>();
+        static Dictionary<string, int> f_Load() => ml_Prefs ??= File.Exists(mPath) ? File.ReadAllLines(mPath).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new Dictionary<string, int>();
         public static int GetInt(string key) => f_Load().GetValueOrDefault(key);
 
         public static void SetInt(string key, int value)
