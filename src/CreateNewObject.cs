@@ -10,7 +10,7 @@ public class CreateNewObject : MonoBehaviour
         {
             // The upper bound of the integer Random.Range is exclusive, so every prefab can be
             // picked.
-            GameObject obg = (GameObject)Instantiate(figure[Random.Range(0, figure.Length)].gameObject, new Vector3(4, 13, GameVariables.zCoord), Quaternion.identity);
+            Instantiate(figure[Random.Range(0, figure.Length)].gameObject, new Vector3(4, GameVariables.field_height, GameVariables.zCoord), Quaternion.identity);
             // The score counts spawned pieces, not cleared lines.
             GameVariables.score+=1 ;
             GameVariables.changeSpeedCounter++;
