@@ -29,8 +29,8 @@ public class FigureControl : MonoBehaviour
         for (int i = 0; i < GameVariables.ColorDensity; i++)
         {
             // Picks can repeat, so fewer than ColorDensity blocks may be recoloured.
-            int rand = Mathf.RoundToInt(Random.Range(0, transform.childCount));
-            int rand2 = Mathf.RoundToInt(Random.Range(0, GameVariables.colorRarity));
+            int rand = Random.Range(0, transform.childCount);
+            int rand2 = Random.Range(0, GameVariables.colorRarity);
             Transform child = transform.GetChild(rand);
             // Rolls at or past the material count fall back to the default material. With
             // colorRarity 10 and 3 materials, each pick is coloured 3 times in 10.
