@@ -75,12 +75,12 @@ public class FigureControl : MonoBehaviour
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform child = transform.GetChild(i);
-            int row, col;
-            row = Mathf.RoundToInt(child.transform.position.x);
-            col = Mathf.FloorToInt(child.transform.position.y);
+            int x, y;
+            x = Mathf.RoundToInt(child.transform.position.x);
+            y = Mathf.FloorToInt(child.transform.position.y);
             // There is no upper bound on y, so blocks above the top while spawning still count as
             // inside.
-            if ((row < 0 || row > GameVariables.field_width - 1) || col < 0)
+            if ((x < 0 || x > GameVariables.field_width - 1) || y < 0)
             {
                 return false;
             }
@@ -92,21 +92,21 @@ public class FigureControl : MonoBehaviour
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform child = transform.GetChild(i);
-            int row, col;
-            row = Mathf.RoundToInt(child.transform.position.x);
-            col = Mathf.FloorToInt(child.transform.position.y);
-            if (row == 0)
+            int x, y;
+            x = Mathf.RoundToInt(child.transform.position.x);
+            y = Mathf.FloorToInt(child.transform.position.y);
+            if (x == 0)
             {
                 return false;
             }
-            // Cells above the grid are not checked, and a negative row is clamped to 0 so the
+            // Cells above the grid are not checked, and a negative y is clamped to 0 so the
             // index stays valid.
-            if (col < GameVariables.field_height)
+            if (y < GameVariables.field_height)
             {
-                if (col < 0)
-                    col = 0;
+                if (y < 0)
+                    y = 0;
 
-                if (GameGlass.field[row - 1, col] == 1)
+                if (GameGlass.field[x - 1, y] == 1)
                 {
                     return false;
                 }
@@ -119,19 +119,19 @@ public class FigureControl : MonoBehaviour
         for (int i = 0; i < transform.childCount; i++)
         {
             Transform child = transform.GetChild(i);
-            int row, col;
-            row = Mathf.RoundToInt(child.transform.position.x);
-            col = Mathf.FloorToInt(child.transform.position.y);
-            if (row == GameVariables.field_width - 1)
+            int x, y;
+            x = Mathf.RoundToInt(child.transform.position.x);
+            y = Mathf.FloorToInt(child.transform.position.y);
+            if (x == GameVariables.field_width - 1)
             {
                 return false;
             }
-            if (col < GameVariables.field_height)
+            if (y < GameVariables.field_height)
             {
-                if (col < 0)
-                    col = 0;
+                if (y < 0)
+                    y = 0;
 
-                if (GameGlass.field[row + 1, col] == 1)
+                if (GameGlass.field[x + 1, y] == 1)
                 {
                     return false;
                 }
